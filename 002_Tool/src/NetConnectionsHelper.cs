@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 
 namespace Tool
 {
@@ -13,7 +14,7 @@ namespace Tool
         /// <returns></returns>
         public static bool PingCheckInternet()
         {
-            string netAddress = "10.168.1.8";
+            string netAddress = ConfigurationManager.AppSettings["PingCheckInternet"] ?? "10.168.1.8";
 
             try
             {
@@ -41,9 +42,7 @@ namespace Tool
         /// <returns></returns>
         public static bool PingCheckInternet_PCBA()
         {
-            // This string is not a host name or address, so Send throws and the method always
-            // returns false.
-            string netAddress = "telnet 203.0.113.10 1433";
+            string netAddress = ConfigurationManager.AppSettings["PingCheckInternet_PCBA"] ?? "203.0.113.10";
 
             try
             {
@@ -71,7 +70,7 @@ namespace Tool
         /// <returns></returns>
         public static bool PingCheckInternet2()
         {
-            string netAddress = "10.168.2.19";
+            string netAddress = ConfigurationManager.AppSettings["PingCheckInternet2"] ?? "10.168.2.19";
 
             try
             {

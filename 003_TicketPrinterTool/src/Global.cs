@@ -8,6 +8,6 @@ namespace TicketPrinterTool
         /// <summary>
         /// 指定命令类型  58 或 80
         /// </summary>
-        public static string commandType { get; set; }
+        public static string commandType { get; set; } = "4";
     }
 }

@@ -1,5 +1,4 @@
 using HandyControl.Controls;
-using HandyControl.Data;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -573,7 +572,7 @@ namespace TicketPrinterTool.Controls
                     }
                     else 
                     {
-                        for (int i = 0; i < text.Length - 1; i++)
+                        for (int i = 0; i < text.Length; i++)
                         {
                             Regex regex = new Regex("^[一-龥]$");
                             string character = text[i].ToString();

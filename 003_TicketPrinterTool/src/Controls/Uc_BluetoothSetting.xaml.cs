@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using Tool;
-using HandyControl.Tools;
 using System.Net.NetworkInformation;
 using HandyControl.Controls;
 

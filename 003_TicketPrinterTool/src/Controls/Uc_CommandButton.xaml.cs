@@ -103,6 +103,7 @@ namespace TicketPrinterTool.Controls
         private void btn_DriveTest_Click( object sender , RoutedEventArgs e )
         {
             Controls.Uc_DriverTest dt = new Uc_DriverTest();
+            dt.TransfEventDriverTest += PrintDocument_PrintPage;
             // A new popup is created on each click and replaces the previous reference held in the
             // field.
             window = new HandyControl.Controls.PopupWindow

@@ -3,7 +3,6 @@ using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using TicketPrinterTool.Models;
 using Tool;
 using HandyControl.Controls;
 using MessageBox = HandyControl.Controls.MessageBox;

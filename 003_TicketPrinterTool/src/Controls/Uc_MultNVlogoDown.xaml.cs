@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using Tool;
-using HandyControl.Tools;
 using System.Net.NetworkInformation;
 using HandyControl.Controls;
 
