@@ -170,7 +170,7 @@ namespace TicketPrinterTool.Tests
         }
 
         [Fact]
-        public void NetSocket_SendsToThePrinterPort()
+        public async Task NetSocket_SendsToThePrinterPort()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -197,7 +197,7 @@ namespace TicketPrinterTool.Tests
                 Console.SetIn(stdin);
                 listener.Stop();
             }
-            Assert.Equal(new byte[] { 0x1B, 0x40 }, server.Result);
+            Assert.Equal(new byte[] { 0x1B, 0x40 }, await server);
         }
 
         [Fact]
