@@ -66,7 +66,7 @@ namespace Tool
             try
             {
                 for (int i = 0; i < returnBytes.Length; i++)
-                    returnBytes[i] = Convert.ToByte(hexString.Substring(i * 2, 2), 16);
+                    returnBytes[i] = Convert.ToByte(hexString.Substring(i * 2, 2).Trim(), 16);
             }
             catch (Exception)
             {

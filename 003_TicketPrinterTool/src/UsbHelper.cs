@@ -431,8 +431,9 @@ namespace TicketPrinterTool
                 _printerTestResultModel = new PrinterTestResultModel();
             }
             bDataReceived = false;
+            _printerTestResultModel.isConnect = false;
             // The parser only matches a reply ending in 0xFF, so isConnect is set only when the
-            // printer answers with that byte.
+            // printer answers with that byte during this test.
             byte[] command = new byte[] { 0x1F, 0x1B, 0x1F, 0x21 };
             if (_usbDevice != null && _usbDevice.IsOpen)
             {

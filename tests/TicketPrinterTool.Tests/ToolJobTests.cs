@@ -48,6 +48,7 @@ namespace TicketPrinterTool.Tests
             Assert.Equal("打印机OK", String2HexHelper.HexStringToString(hex, GB2312));
 
             Assert.Equal(new byte[] { 0x41, 0x00, 0x00 }, String2HexHelper.strToToHexByte("41 4G 42"));
+            Assert.Equal(new byte[] { 0xAB, 0x0C }, String2HexHelper.strToToHexByte("ABC"));
             Assert.Throws<FormatException>(() => String2HexHelper.StrToHexByte("41 4G 42"));
 
             Assert.Equal(new byte[] { 0x41, 0xD6, 0xD0, 0x0D, 0x0A }, String2HexHelper.GetHex("A中\r\n"));

@@ -111,7 +111,7 @@ namespace TicketPrinterTool.Tests
             long written = new FileInfo(printerOut).Length;
             usbHelper.Writer(new byte[] { 0x1B, 0x40 });
             Assert.Equal(written, new FileInfo(printerOut).Length);
-            Assert.False(new UsbHelper().TestConnect().isConnect);
+            Assert.False(usbHelper.TestConnect().isConnect);
         }
 
         [Fact]

@@ -158,7 +158,8 @@ namespace TicketPrinterTool.Controls
                     // Command type, Bluetooth name and DPI are queries whose answer goes back to
                     // the More Settings page. Every other action is written without waiting for a
                     // reply.
-                    if (funcEnum.Equals(FuncEnum.AutoSelect))
+                    // The 读取命令类型 button sends the same query tagged Default.
+                    if (funcEnum.Equals(FuncEnum.AutoSelect) || (command != null && command.SequenceEqual(new byte[] { 0x1F, 0x1B, 0x1F, 0xFF })))
                     {
                          var model = usbHelper.SelectCommandType_POS();
                         if (model != null && !string.IsNullOrWhiteSpace(model.commandType))
