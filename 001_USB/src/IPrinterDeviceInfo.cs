@@ -103,6 +103,7 @@ namespace USB
                         {
                             if (item.ToLower().Contains(print.ToLower()))
                             {
+                                info = new PrinterDeviceInfo();
                                 info.Name = p.Name;
                                 info.UsbPort = p.UsbPort;
                                 info.usbpath = item;

@@ -158,10 +158,10 @@ namespace USB
             PrinterDeviceInfo info = obj as PrinterDeviceInfo;
             if (info != null)
             {
-                // Two objects are equal if either the VID, PID and driver name match or the
-                // DeviceID and USBDeviceID match, so equality is not transitive. GetHashCode is
+                // Two objects are equal if either the VID (when set), PID and driver name match or
+                // the DeviceID and USBDeviceID match, so equality is not transitive. GetHashCode is
                 // not overridden, so hashed collections will not group equal objects.
-                if ((VID == info.VID && PID == info.PID && DriverName == info.DriverName) || (DeviceID == info.DeviceID && USBDeviceID == info.USBDeviceID))
+                if ((VID != null && VID == info.VID && PID == info.PID && DriverName == info.DriverName) || (DeviceID == info.DeviceID && USBDeviceID == info.USBDeviceID))
                 {
                     return true;
                 }

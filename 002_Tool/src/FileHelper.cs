@@ -111,7 +111,7 @@ namespace Tool
         public static byte[] GetSampleData(string filePath)
         {
             // The file is expected to hold hex text, possibly spread over several lines; the
-            // result is null when the file does not exist.
+            // result is null when the file does not exist or cannot be read.
             byte[] arrTest = null;
             if (System.IO.File.Exists(filePath))
             {
@@ -136,11 +136,11 @@ namespace Tool
                     // Let the user know what went wrong.
                     Console.WriteLine("The file could not be read:");
                     Console.WriteLine(e.Message);
+                    return null;
                 }
 
                 string hexStr = buffer.Replace("\r\n", "");
-                // strToToHexByte swallows parse errors, so a non-hex character leaves that byte
-                // and every byte after it at 0.
+                // A non-hex character gives null.
                 arrTest = String2HexHelper.strToToHexByte(hexStr);
             }
             return arrTest;

@@ -18,16 +18,18 @@ namespace Tool
 
             try
             {
-                System.Net.NetworkInformation.Ping pinger = new System.Net.NetworkInformation.Ping();
-                // 2000 ms timeout; a host that is up but blocks ICMP is reported as unreachable.
-                System.Net.NetworkInformation.PingReply pingReply = pinger.Send(netAddress, 2000);//IP
-                if (pingReply.Status == System.Net.NetworkInformation.IPStatus.Success)
+                using (System.Net.NetworkInformation.Ping pinger = new System.Net.NetworkInformation.Ping())
                 {
-                    return true;
-                }
-                else
-                {
-                    return false;
+                    // 2000 ms timeout; a host that is up but blocks ICMP is reported as unreachable.
+                    System.Net.NetworkInformation.PingReply pingReply = pinger.Send(netAddress, 2000);//IP
+                    if (pingReply.Status == System.Net.NetworkInformation.IPStatus.Success)
+                    {
+                        return true;
+                    }
+                    else
+                    {
+                        return false;
+                    }
                 }
             }
             catch (Exception)
@@ -46,16 +48,18 @@ namespace Tool
 
             try
             {
-                System.Net.NetworkInformation.Ping pinger = new System.Net.NetworkInformation.Ping();
-                // 5000 ms timeout.
-                System.Net.NetworkInformation.PingReply pingReply = pinger.Send(netAddress, 5000);//IP
-                if (pingReply.Status == System.Net.NetworkInformation.IPStatus.Success)
+                using (System.Net.NetworkInformation.Ping pinger = new System.Net.NetworkInformation.Ping())
                 {
-                    return true;
-                }
-                else
-                {
-                    return false;
+                    // 5000 ms timeout.
+                    System.Net.NetworkInformation.PingReply pingReply = pinger.Send(netAddress, 5000);//IP
+                    if (pingReply.Status == System.Net.NetworkInformation.IPStatus.Success)
+                    {
+                        return true;
+                    }
+                    else
+                    {
+                        return false;
+                    }
                 }
             }
             catch (Exception)
@@ -74,16 +78,18 @@ namespace Tool
 
             try
             {
-                System.Net.NetworkInformation.Ping pinger = new System.Net.NetworkInformation.Ping();
-                // Same 2000 ms ping as the first server, made against the second address.
-                System.Net.NetworkInformation.PingReply pingReply = pinger.Send(netAddress, 2000);//IP
-                if (pingReply.Status == System.Net.NetworkInformation.IPStatus.Success)
+                using (System.Net.NetworkInformation.Ping pinger = new System.Net.NetworkInformation.Ping())
                 {
-                    return true;
-                }
-                else
-                {
-                    return false;
+                    // Same 2000 ms ping as the first server, made against the second address.
+                    System.Net.NetworkInformation.PingReply pingReply = pinger.Send(netAddress, 2000);//IP
+                    if (pingReply.Status == System.Net.NetworkInformation.IPStatus.Success)
+                    {
+                        return true;
+                    }
+                    else
+                    {
+                        return false;
+                    }
                 }
             }
             catch (Exception)

@@ -17,18 +17,24 @@ namespace Tool
             IPAddress ip = IPAddress.Parse(host);
             IPEndPoint endpoint = new IPEndPoint(ip, port);
             Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            socket.Connect(endpoint);
-            socket.Send(data);
-            string recvStr = "";
-            byte[] recvbuff = new byte[4096];
-            // A single Receive, so a reply that arrives in several segments is cut short; the call
-            // blocks until the peer sends or closes the connection.
-            int bytes = socket.Receive(recvbuff, recvbuff.Length, SocketFlags.None);
-            recvStr += Encoding.ASCII.GetString(recvbuff, 0, bytes);
-            Console.WriteLine(recvStr);
-            // Blocks on console input before the socket is closed.
-            Console.ReadLine();
-            socket.Close();
+            try
+            {
+                socket.Connect(endpoint);
+                socket.Send(data);
+                string recvStr = "";
+                byte[] recvbuff = new byte[4096];
+                // A single Receive, so a reply that arrives in several segments is cut short; the call
+                // blocks until the peer sends or closes the connection.
+                int bytes = socket.Receive(recvbuff, recvbuff.Length, SocketFlags.None);
+                recvStr += Encoding.ASCII.GetString(recvbuff, 0, bytes);
+                Console.WriteLine(recvStr);
+                // Blocks on console input before the socket is closed.
+                Console.ReadLine();
+            }
+            finally
+            {
+                socket.Close();
+            }
         }
     }
 }

@@ -91,12 +91,9 @@ namespace Tool
             byte[] Head = new byte[] { 0XA5 };
             byte[] TypeArr = new byte[] { 0X01 };
             #region get 数据域 
-            // The field is counted in UTF-16 chars but filled with UTF-8 bytes, so it is right
-            // only for ASCII content.
-            byte[] HeadArr = GetLength(content.Length);//01 00 数据域包头 
-            // Computed but sized from content.Length rather than dataContent.Length, so the two
-            // differ once content contains non-ASCII characters.
-            byte[] DataLength = GetLength(command.Length + HeadArr.Length + content.Length);//数据域
+            // Both lengths count the UTF-8 bytes of the content, the bytes that are sent.
+            byte[] HeadArr = GetLength(Encoding.UTF8.GetByteCount(content));//01 00 数据域包头 
+            byte[] DataLength = GetLength(command.Length + HeadArr.Length + Encoding.UTF8.GetByteCount(content));//数据域
             string buffer = Tool.String2HexHelper.StringToHexString(content, System.Text.Encoding.UTF8);
             byte[] dataContent = Tool.String2HexHelper.strToToHexByte(buffer);//内容
 

@@ -13,7 +13,7 @@ namespace Tool
         public static byte[] GetSampleData(string filePath)
         {
             // Same as FileHelper.GetSampleData: reads hex text across lines and returns null when
-            // the file is missing.
+            // the file is missing or cannot be read.
             byte[] data = null;
             if (System.IO.File.Exists(filePath))
             {
@@ -35,10 +35,11 @@ namespace Tool
                     // Let the user know what went wrong.
                     Console.WriteLine("The file could not be read:");
                     Console.WriteLine(e.Message);
+                    return null;
                 }
 
                 string hexStr = buffer.Replace("\r\n", "");
-                // Parse errors are swallowed inside strToToHexByte, leaving trailing bytes at 0.
+                // A non-hex character gives null.
                 data = String2HexHelper.strToToHexByte(hexStr);
             }
             return data;

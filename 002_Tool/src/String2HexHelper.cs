@@ -70,6 +70,8 @@ namespace Tool
             }
             catch (Exception)
             {
+                // 非16进制字符：返回 null，不发送
+                returnBytes = null;
             }
             return returnBytes;
         }
@@ -111,9 +113,8 @@ namespace Tool
             string str = "";
             for (int i = 0; i < bytes.Length; i++)
             {
-                // "{0:X}" drops the leading zero, so 0x0A becomes "a" and the output cannot be
-                // split back into bytes without the separators.
-                str += string.Format("{0:X}", bytes[i]);
+                // Two digits per byte, so 0x0A becomes "0a".
+                str += string.Format("{0:X2}", bytes[i]);
                 if (fenge && (i != bytes.Length - 1))
                 {
                     str += string.Format("{0}", ",");
@@ -137,9 +138,8 @@ namespace Tool
             hex = hex.Replace(" ", "");
             if (hex.Length % 2 != 0)//去除空格 最后一字节不够的补空格
             {
-                // Completes the last digit as a pair ending in 0x20's digits: "ABC" becomes
-                // "ABC20", so the odd digit is parsed together with "2".
-                hex += "20";
+                // The last lone digit is its own value: "ABC" becomes "AB0C".
+                hex = hex.Insert(hex.Length - 1, "0");
             }
             byte[] bytes = new byte[hex.Length / 2];
             for (int i = 0; i < bytes.Length; i++)
@@ -179,9 +179,8 @@ namespace Tool
             string result = string.Empty;
             for (int i = 0; i < b.Length; i++)//逐字节变为16进制字符，以指定分隔符隔开
             {
-                // No zero padding and no uppercase, unlike the two-argument overload: 0x0A becomes
-                // "a".
-                result = result + Convert.ToString(b[i], 16) + spanString;//1C 2A
+                // No uppercase, unlike the two-argument overload: 0x0A becomes "0a".
+                result = result + Convert.ToString(b[i], 16).PadLeft(2, '0') + spanString;//1C 2A
             }
             return result;
         }
@@ -233,8 +232,8 @@ namespace Tool
             hexString = hexString.Replace(" ", "");
             if (hexString.Length % 2 != 0) hexString += " ";
             byte[] returnBytes = new byte[hexString.Length / 2];
-            // Unlike strToToHexByte, a bad digit throws here.
-            for (int i = 0; i < returnBytes.Length; i++) returnBytes[i] = Convert.ToByte(hexString.Substring(i * 2, 2), 16);
+            // Unlike strToToHexByte, a bad digit throws here; a trailing lone digit is its own value.
+            for (int i = 0; i < returnBytes.Length; i++) returnBytes[i] = Convert.ToByte(hexString.Substring(i * 2, 2).Trim(), 16);
             return returnBytes;
         }
 
@@ -250,10 +249,10 @@ namespace Tool
 
             foreach (char c in characters)
             {
-                // Format "X" of a char code gives variable width: '\n' becomes "A", and a char
-                // above 0xFF gives three or four digits.
+                // Two digits per byte: '\n' becomes "0A"; a non-ASCII char gives the bytes of the
+                // system code page, as the other helpers here encode it.
                 int tem = Convert.ToInt32(c);
-                string tem1 = string.Format("{0:X}", tem);
+                string tem1 = tem < 0x80 ? string.Format("{0:X2}", tem) : byteToHexStr(Encoding.Default.GetBytes(c.ToString()));
                 strAtCommand += tem1;
             }
             return strAtCommand;
@@ -284,11 +283,10 @@ namespace Tool
                         buffer += Tool.String2HexHelper.StringToHexString(str[i].ToString(), Encoding.ASCII) + " ";
                     }
                 }
-                // Only the raw text is passed through here; the "\r\n" characters have already
-                // been turned into hex, so this replacement never matches.
-                if (buffer.Contains("\r\n"))
+                // The text is already hex here: "\r\n" stands as "0D  0A  ".
+                if (buffer.Contains("0D  0A  "))
                 {
-                    buffer = buffer.Replace("\r\n", "");//回车操作  解决ARN输出回车换行两个字符的问
+                    buffer = buffer.Replace("0D  0A  ", "");//回车操作  解决ARN输出回车换行两个字符的问
                 }
             }
             b = strToToHexByte(buffer);

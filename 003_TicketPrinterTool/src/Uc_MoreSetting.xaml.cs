@@ -556,6 +556,8 @@ namespace TicketPrinterTool.Controls
                     }
                     catch (Exception ex)
                     {
+                        data = null;
+                        HandyControl.Controls.MessageBox.Show("读取文件失败：" + ex.Message, "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                     }
                 }
                 else if(extension.Equals(".txt"))

@@ -129,13 +129,11 @@ namespace TicketPrinterTool
                     {
                         _usbDevice.Open();
                     }
-                    if (_usbDevice.IsOpen)
-                    {
-                        printerInfoModel = model;
-                    }
+                    // A later entry that cannot be opened leaves no printer open.
+                    printerInfoModel = _usbDevice.IsOpen ? model : null;
                 }
             }
-            // Receives null when no entry was accepted or none could be opened.
+            // Receives null when no entry was accepted or the last accepted one could not be opened.
             callback?.Invoke(printerInfoModel);
         }
 
@@ -201,10 +199,7 @@ namespace TicketPrinterTool
                     {
                         _usbDevice.Open();
                     }
-                    if (_usbDevice.IsOpen)
-                    {
-                        _printerTestResultModel.Port = model.UsbPort;
-                    }
+                    _printerTestResultModel.Port = _usbDevice.IsOpen ? model.UsbPort : null;
                 }
             }
             else
@@ -453,8 +448,8 @@ namespace TicketPrinterTool
         }
 
         /// <summary>
-        /// Reads SN, then version and MAC only if an SN came back; uses the timer-based wait, and
-        /// any exception, for example when no device is open, is only written to the console.
+        /// Reads SN, then version and MAC only if an SN came back; uses the timer-based wait. On
+        /// any exception, for example when no device is open, TransfEventShowUSB gets null.
         /// </summary>
         public void GetPrinterInfo_TSPL()
         {
@@ -505,6 +500,8 @@ namespace TicketPrinterTool
             catch (Exception ee)
             {
                 Console.WriteLine(ee.Message);
+                // null: no printer info
+                TransfEventShowUSB?.Invoke(null);
             }
         }
 
@@ -562,6 +559,12 @@ namespace TicketPrinterTool
         /// <param name="e"></param>
         private void waitTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
+            // An earlier wait's timer only closes itself; the flag belongs to the current wait.
+            if (sender != waitTimer)
+            {
+                ((System.Timers.Timer)sender).Dispose();
+                return;
+            }
             waitTimer.Stop();  //关闭  
             waitTimer.Close();
             waitTimer.Dispose();
@@ -590,15 +593,18 @@ namespace TicketPrinterTool
                 byte[] setBox = new byte[] { 0x04, 0x02, 0x01, 0x00, 0x00 };
                 command = p3MaxCommand.SelectCommand(setBox);
             }
-            for (int i = 0; i < 3; i++)
+            if (_usbDevice != null && _usbDevice.IsOpen)
             {
-                bRead = false;
-                byteList.Clear();
-                _usbDevice.Write(command);
-                UsbDataReceivedWait2(1000);
-                if (bRead)
+                for (int i = 0; i < 3; i++)
                 {
-                    break;
+                    bRead = false;
+                    byteList.Clear();
+                    _usbDevice.Write(command);
+                    UsbDataReceivedWait2(1000);
+                    if (bRead)
+                    {
+                        break;
+                    }
                 }
             }
             // This parser never sets Mac, so the value is whatever the shared model already held.
@@ -703,15 +709,18 @@ namespace TicketPrinterTool
                 command = p3MaxCommand.SelectCommand(setBox);
             }
 
-            for (int i = 0; i < 3; i++)
+            if (_usbDevice != null && _usbDevice.IsOpen)
             {
-                bRead = false;
-                byteList.Clear();
-                _usbDevice.Write(command);
-                UsbDataReceivedWait2(1000);
-                if (bRead)
+                for (int i = 0; i < 3; i++)
                 {
-                    break;
+                    bRead = false;
+                    byteList.Clear();
+                    _usbDevice.Write(command);
+                    UsbDataReceivedWait2(1000);
+                    if (bRead)
+                    {
+                        break;
+                    }
                 }
             }
 
@@ -910,12 +919,13 @@ namespace TicketPrinterTool
                 _usbDevice.Open();
             }
 
-            if (_usbDevice.IsOpen)
+            if (_usbDevice != null && _usbDevice.IsOpen)
             {
                 byteList.Clear();
                 bRead = false;
                 SelectSN(_usbParaModel);
-                if (_printerTestResultModel != null && !string.IsNullOrWhiteSpace(_printerTestResultModel.sn))
+                // bRead: the printer answered this query, not an earlier one
+                if (bRead && _printerTestResultModel != null && !string.IsNullOrWhiteSpace(_printerTestResultModel.sn))
                 {
                     GetCheckSensor();
                 }
@@ -966,7 +976,7 @@ namespace TicketPrinterTool
                 _usbDevice.Open();
             }
 
-            if (_usbDevice.IsOpen)
+            if (_usbDevice != null && _usbDevice.IsOpen)
             {
                 byteList.Clear();
                 bRead = false;
@@ -996,7 +1006,7 @@ namespace TicketPrinterTool
                 _usbDevice.Open();
             }
             byte[] command = new byte[] { 0x1F, 0x11, 0x46 };
-            if (_usbDevice.IsOpen)
+            if (_usbDevice != null && _usbDevice.IsOpen)
             {
                 for (int i = 0; i < 3; i++)
                 {

@@ -47,11 +47,12 @@ namespace TicketPrinterTool.Tests
             Assert.Equal("B4 F2 D3 A1 BB FA 4F 4B ", hex);
             Assert.Equal("打印机OK", String2HexHelper.HexStringToString(hex, GB2312));
 
-            Assert.Equal(new byte[] { 0x41, 0x00, 0x00 }, String2HexHelper.strToToHexByte("41 4G 42"));
+            Assert.Null(String2HexHelper.strToToHexByte("41 4G 42"));
             Assert.Equal(new byte[] { 0xAB, 0x0C }, String2HexHelper.strToToHexByte("ABC"));
             Assert.Throws<FormatException>(() => String2HexHelper.StrToHexByte("41 4G 42"));
 
-            Assert.Equal(new byte[] { 0x41, 0xD6, 0xD0, 0x0D, 0x0A }, String2HexHelper.GetHex("A中\r\n"));
+            Assert.Equal(new byte[] { 0x41, 0xD6, 0xD0 }, String2HexHelper.GetHex("A中\r\n"));
+            Assert.Equal("41540D0A", String2HexHelper.GetATCommand("AT\r\n"));
         }
 
         [Fact]
@@ -104,6 +105,8 @@ namespace TicketPrinterTool.Tests
                 p3Max.SelectCommand(new byte[] { 0x01, 0x02, 0x01, 0x00, 0x00 }));
             Assert.Equal(String2HexHelper.StrToHexByte("A5 01 06 00 04 05 02 00 41 42 22 02 D5 CE 5A"),
                 p3Max.SetCommand(new byte[] { 0x04, 0x05 }, "AB"));
+            Assert.Equal(String2HexHelper.StrToHexByte("A5 01 07 00 04 05 03 00 E4 B8 AD"),
+                p3Max.SetCommand(new byte[] { 0x04, 0x05 }, "中").Take(11));
         }
 
         [Fact]

@@ -65,6 +65,23 @@ namespace TicketPrinterTool.Tests
 
             Environment.SetEnvironmentVariable("PRINTER_STANDIN", "absent");
             Assert.Null(Connect());
+            UsbParaModel para = new UsbParaModel();
+            Assert.Null(usbHelper.SelectMac(para));
+            Assert.Equal(0, usbHelper.SelectEle(para));
+            Assert.Null(usbHelper.GetPrinterSensorInfo(para).sn);
+            Assert.NotNull(usbHelper.SetLackPaperLearn(para));
+            Assert.NotNull(usbHelper.SetLackPaperLearn2(para));
+        }
+
+        [Fact]
+        public void Printers_EqualOnlyForTheSameDevice()
+        {
+            USB.PrinterDeviceInfo printer = new USB.IPrinterDeviceInfo().GetConnectedPrinters2().Single();
+            USB.PrinterDeviceInfo other = new USB.IPrinterDeviceInfo().GetConnectedPrinters2().Single();
+            Assert.Equal(printer, other);
+
+            other.USBDeviceID = @"USB\VID_2E3C&PID_5751\OTHER";
+            Assert.NotEqual(printer, other);
         }
 
         [Fact]

@@ -99,10 +99,11 @@ namespace TicketPrinterTool.Controls
                 byte[] datas = String2HexHelper.StrToHexByte(str);
                 byte[] data8 = null;
                 // The printer takes at most 30 name bytes. A name of 16 Chinese characters is 32
-                // bytes, so only the first 30 are sent.
+                // bytes, so only the first 30 are sent; a two-byte character cut at byte 30 (an odd
+                // count of bytes from 0x80 up) is left out whole.
                 if (datas.Length > 30)//总共支持30个字节
                 {
-                    data8 = datas.Skip(0).Take(30).ToArray();
+                    data8 = datas.Skip(0).Take(datas.Take(30).Count(b => b >= 0x80) % 2 == 0 ? 30 : 29).ToArray();
                 }
                 else
                 {

@@ -139,11 +139,14 @@ namespace TicketPrinterTool.Controls
             Graphics g = e.Graphics;
             System.Drawing.Font canvasFont = new System.Drawing.Font("Arial", 10F);
             System.Drawing.Color canvasColor = System.Drawing.Color.Black;
-            g.DrawString(text, canvasFont, new SolidBrush(canvasColor), 0F, 0F);
+            SolidBrush canvasBrush = new SolidBrush(canvasColor);
+            g.DrawString(text, canvasFont, canvasBrush, 0F, 0F);
             
-            g.DrawString(text2, canvasFont, new SolidBrush(canvasColor), 0F, 20F);
-            g.DrawString(text3, canvasFont, new SolidBrush(canvasColor), 0F, 40F);
-            g.DrawString(text4, canvasFont, new SolidBrush(canvasColor), 0F, 60F);
+            g.DrawString(text2, canvasFont, canvasBrush, 0F, 20F);
+            g.DrawString(text3, canvasFont, canvasBrush, 0F, 40F);
+            g.DrawString(text4, canvasFont, canvasBrush, 0F, 60F);
+            canvasBrush.Dispose();
+            canvasFont.Dispose();
         }
 
         /// <summary>

@@ -87,8 +87,10 @@ namespace TicketPrinterTool.Controls
                 filePath = openFileDialog.FileName;
                 try
                 {
-                    Bitmap bitmap = new Bitmap(filePath);
-                    img_NV.Source = BitmapSourceConvert.ToBitmapSource(bitmap);
+                    using (Bitmap bitmap = new Bitmap(filePath))
+                    {
+                        img_NV.Source = BitmapSourceConvert.ToBitmapSource(bitmap);
+                    }
                 }
                 catch (Exception)
                 {
@@ -104,13 +106,22 @@ namespace TicketPrinterTool.Controls
         private void btn_DownloadNV_Click(object sender, RoutedEventArgs e)
         {
             // filePath is only set after a bitmap has been picked, but the file is read again
-            // here. It can fail if the file has since moved.
+            // here. If the file has since moved, 加载位图失败 is shown and nothing is sent.
             if (!string.IsNullOrWhiteSpace(filePath))
             {
                 // This three-byte header is followed by the width/height words and the bitmap
                 // bytes built by NVlogoTransf.
                 byte[] bmpParam = { 0x1C, 0x71, 0x01 };
-                byte[] arr_data = NVlogoTransf(filePath, dpi);
+                byte[] arr_data;
+                try
+                {
+                    arr_data = NVlogoTransf(filePath, dpi);
+                }
+                catch (Exception)
+                {
+                    HandyControl.Controls.MessageBox.Show("加载位图失败。", "提示", MessageBoxButton.OK, MessageBoxImage.Information);
+                    return;
+                }
                 byte[] result = bmpParam.Concat(arr_data).ToArray();
                 // 事件实现
                 TransfEventNVLogo(result, FuncEnum.Default);
@@ -142,9 +153,11 @@ namespace TicketPrinterTool.Controls
                 System.Drawing.Point position = new System.Drawing.Point(0, 0);
                 newGraphics.DrawImage(oldBitmap, position);
             }
+            oldBitmap.Dispose();
             // The helper's own first four bytes are dropped and replaced by the millimetre sizes
             // below. That means the header describes oldWidth/oldHeight in mm, not pixels.
             byte[] data = Tool.BitmapToNVHelper.transferToNv(newBitmap);
+            newBitmap.Dispose();
             // 去除前 4 byte 须知长宽
             byte[] arr_data = data.Skip(4).Take(data.Length - 4).ToArray();
             // The width and height go out little-endian, low byte first. A value of 300 becomes
@@ -234,8 +247,8 @@ namespace TicketPrinterTool.Controls
         }
 
         /// <summary>
-        /// The count byte is taken from filepaths.Count, so more than 255 files wraps around. Files
-        /// that no longer exist are skipped, yet they were still included in that count.
+        /// The count byte is the number of files that exist, so more than 255 files wraps around.
+        /// Files that no longer exist are skipped and left out of that count.
         /// </summary>
         private void Uc_MultNVlogoDown_TransfEventMultNVlogoDown(List<string> filepaths)
         {
@@ -244,7 +257,7 @@ namespace TicketPrinterTool.Controls
                 try
                 {
                     // This count header goes out by itself, before the per-image blocks.
-                    byte[] bmpParam = { 0x1C, 0x71, (byte)filepaths.Count };
+                    byte[] bmpParam = { 0x1C, 0x71, (byte)filepaths.Count(File.Exists) };
                     TransfEventNVLogo(bmpParam, FuncEnum.Default);
 
                     foreach (var filepath in filepaths)
@@ -261,12 +274,12 @@ namespace TicketPrinterTool.Controls
                             }
                         }
                     }
-                    // Any exception thrown during the batch is swallowed, which means this
-                    // confirmation is skipped without any message.
+                    // An exception during the batch skips this confirmation and shows 下发失败 instead.
                     HandyControl.Controls.MessageBox.Show("下发完成。", "提示", MessageBoxButton.OK, MessageBoxImage.Information);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    HandyControl.Controls.MessageBox.Show("下发失败：" + ex.Message, "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
         }

@@ -81,9 +81,10 @@ namespace TicketPrinterTool.Controls
                 if (rb_receiveHex.IsChecked.Value)
                 {
                     // BitConverter gives "0A-1B". Swapping the dashes produces the space-separated
-                    // form that the hex conversion elsewhere reads.
+                    // form that the hex conversion elsewhere reads; the trailing space keeps the
+                    // next chunk apart.
                     str = BitConverter.ToString(data);
-                    str = str.Replace('-', ' ');
+                    str = str.Replace('-', ' ') + " ";
                 }
                 else if (rb_receiveText.IsChecked.Value)
                 {
@@ -275,10 +276,9 @@ namespace TicketPrinterTool.Controls
                             {
                                 str = str.Replace("\r\n", "");
                             }
-                            // Received hex is decoded as ASCII, whereas the send boxes use
-                            // Encoding.Default, so non-ASCII replies come out differently in the
-                            // two places.
-                            txt_receive.Text = String2HexHelper.HexStringToString(str, Encoding.ASCII);
+                            // Received hex is decoded with Encoding.Default, as the send boxes and
+                            // the text view of received data are.
+                            txt_receive.Text = String2HexHelper.HexStringToString(str, Encoding.Default);
                         }
                     }
                 }
