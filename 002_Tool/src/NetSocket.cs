@@ -23,8 +23,8 @@ namespace Tool
                 socket.Send(data);
                 string recvStr = "";
                 byte[] recvbuff = new byte[4096];
-                // A single Receive, so a reply that arrives in several segments is cut short; the call
-                // blocks until the peer sends or closes the connection.
+                // A single Receive, so a reply that arrives in several segments is cut short; the
+                // call blocks until the peer sends or closes the connection.
                 int bytes = socket.Receive(recvbuff, recvbuff.Length, SocketFlags.None);
                 recvStr += Encoding.ASCII.GetString(recvbuff, 0, bytes);
                 Console.WriteLine(recvStr);

@@ -500,7 +500,7 @@ namespace TicketPrinterTool
             catch (Exception ee)
             {
                 Console.WriteLine(ee.Message);
-                // null: no printer info
+                // null tells the subscriber that no printer info was read.
                 TransfEventShowUSB?.Invoke(null);
             }
         }

@@ -103,7 +103,8 @@ namespace TicketPrinterTool.Controls
                 // count of bytes from 0x80 up) is left out whole.
                 if (datas.Length > 30)//总共支持30个字节
                 {
-                    data8 = datas.Skip(0).Take(datas.Take(30).Count(b => b >= 0x80) % 2 == 0 ? 30 : 29).ToArray();
+                    int count = datas.Take(30).Count(b => b >= 0x80) % 2 == 0 ? 30 : 29;
+                    data8 = datas.Skip(0).Take(count).ToArray();
                 }
                 else
                 {
