@@ -24,7 +24,7 @@ namespace USB
 
                     return listPrinters;
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     return null;
                 }
@@ -53,18 +53,8 @@ namespace USB
 
                     // Only entries that resolve to a USBPRINT device with a USB parent are added;
                     // every other PnP entity is skipped.
-                    if (deviceInfo.UpdatehDetail(managementBaseObject))
+                    if (deviceInfo.UpdateDetail(managementBaseObject))
                     {
-                        //Get VID and PID
-                        var vidPidMatch = System.Text.RegularExpressions.Regex.Match(deviceInfo.USBDeviceID, "VID_[0-9|A-F]{4}&PID_[0-9|A-F]{4}");
-                        if (vidPidMatch.Success)
-                        {
-                            string vid = vidPidMatch.Value.Substring(4, 4);
-                            // In a match such as "VID_03F0&PID_6511", offset 4 gives "03F0" and
-                            // offset 13 gives "6511".
-                            string pid = vidPidMatch.Value.Substring(13, 4);
-                        }
-
                         list.Add(deviceInfo);
 
                     }

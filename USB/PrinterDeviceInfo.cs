@@ -63,14 +63,14 @@ namespace USB
         /// <summary>
         /// Update printer detail. This correspond to Win32_PnPEntity.
         /// </summary>
-        internal bool UpdatehDetail(ManagementBaseObject printerObj)
+        internal bool UpdateDetail(ManagementBaseObject printerObj)
         {
            // HardwareID is cast directly; the other properties become null when missing, and a
            // missing name makes the overload return false.
-           return UpdatehDetail(printerObj["Name"]?.ToString(), printerObj["DeviceID"]?.ToString(), (string[])printerObj["HardwareID"], printerObj["Description"]?.ToString(), printerObj["ClassGuid"]?.ToString());
+           return UpdateDetail(printerObj["Name"]?.ToString(), printerObj["DeviceID"]?.ToString(), (string[])printerObj["HardwareID"], printerObj["Description"]?.ToString(), printerObj["ClassGuid"]?.ToString());
         }
 
-        internal bool UpdatehDetail(string name, string deviceid, string[] hardwareid, string Description, string ClassGuid)
+        internal bool UpdateDetail(string name, string deviceid, string[] hardwareid, string Description, string ClassGuid)
         {
             if (string.IsNullOrEmpty(name))
             {
@@ -107,7 +107,7 @@ namespace USB
         /// <summary>
         /// Update detail from another printer info with the same VID and PID
         /// </summary>
-        internal bool UpdatehDetail(PrinterDeviceInfo info)
+        internal bool UpdateDetail(PrinterDeviceInfo info)
         {
             // Matches on the "USB\VID_xxxx&PID_xxxx" prefix built from this object's VID and PID;
             // the serial part of the ID is ignored.
