@@ -94,11 +94,11 @@ namespace Tool
                 lLength -= nReadSize;
                 // Decoding each chunk separately can split a multi-byte character across two
                 // chunks.
-                string abcd = System.Text.Encoding.Default.GetString(readData);
+                string chunk = System.Text.Encoding.Default.GetString(readData);
                 // NUL characters become spaces so the returned string carries no embedded
                 // terminators.
-                abcd = abcd.Replace("\0", " ");
-                strTemp += abcd;
+                chunk = chunk.Replace("\0", " ");
+                strTemp += chunk;
             }
             fs.Close();
             return strTemp;
@@ -118,8 +118,8 @@ namespace Tool
                 string buffer = "";
                 try
                 {
-                    System.Text.Encoding utf8 = EncodingType.GetType(filePath);
-                    using (StreamReader sr = new StreamReader(filePath, utf8))
+                    System.Text.Encoding encoding = EncodingType.GetType(filePath);
+                    using (StreamReader sr = new StreamReader(filePath, encoding))
                     {
                         string line;
                         while ((line = sr.ReadLine()) != null)
@@ -162,12 +162,11 @@ namespace Tool
                         // splitLength is unused; only the first 5 bytes at the start of the file
                         // are examined.
                         int splitLength = Convert.ToInt32(length / 2);
-                        bool isText = false;
+                        bool isNotText = false;
                         for (int i = 0; i < 2; i++)
                         {
-                            // isText is set when a non-text byte is found, so in spite of its
-                            // name, being true here means the file is not text.
-                            if (isText)
+                            // isNotText is set when a non-text byte is found.
+                            if (isNotText)
                             {
                                 return false;
                             }
@@ -184,7 +183,7 @@ namespace Tool
                             }
                             if (bytesRead == 0)
                             {
-                                isText = true;
+                                isNotText = true;
                             }
                             string content = Encoding.UTF8.GetString(data, 0, bytesRead);
                             foreach (char c in content)
@@ -194,7 +193,7 @@ namespace Tool
                                 // decoded as U+FFFD.
                                 if (c < 32 && !Char.IsWhiteSpace(c) && c != '\r' && c != '\n')//不是正常字符
                                 {
-                                    isText = true;
+                                    isNotText = true;
                                 }
                             }
                         }
@@ -218,8 +217,8 @@ namespace Tool
             string buffer = "";
             try
             {
-                Encoding utf8 = EncodingType.GetType(filePullPath);
-                using (StreamReader sr = new StreamReader(filePullPath, utf8))
+                Encoding encoding = EncodingType.GetType(filePullPath);
+                using (StreamReader sr = new StreamReader(filePullPath, encoding))
                 {
                     string line;
                     while ((line = sr.ReadLine()) != null)
@@ -265,19 +264,19 @@ namespace Tool
         public static bool IsFileStream(string filePath)
         {
 
-            byte[] Byte = new byte[] { 0xE8, 0x03 };//"0XE8","0X03" 
+            byte[] head = new byte[] { 0xE8, 0x03 };//"0XE8","0X03" 
 
             using (System.IO.FileStream fs = new System.IO.FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
             {
                 //将文件按二进制方式读入byte数组 
-                byte[] tmpBuf = new byte[Byte.Length];
+                byte[] tmpBuf = new byte[head.Length];
                 // For a file shorter than two bytes the missing bytes stay 0, so the comparison
                 // fails.
                 fs.Read(tmpBuf, 0, tmpBuf.Length);
                 //找到不同就返回 
-                for (int i = 0; i < Byte.Length; i++)
+                for (int i = 0; i < head.Length; i++)
                 {
-                    if (tmpBuf[i] != Byte[i])
+                    if (tmpBuf[i] != head[i])
                         return false;
                 }
             }
@@ -321,8 +320,8 @@ namespace Tool
             {
                 try
                 {
-                    System.Text.Encoding utf8 = EncodingType.GetType(filePath);
-                    using (StreamReader sr = new StreamReader(filePath, utf8))
+                    System.Text.Encoding encoding = EncodingType.GetType(filePath);
+                    using (StreamReader sr = new StreamReader(filePath, encoding))
                     {
                         string line;
                         while ((line = sr.ReadLine()) != null)

@@ -151,13 +151,13 @@ namespace Tool
             s_Data.CopyTo(s_dataArr, s_ver.Length + s_t_typeHead.Length + s_dataLength.Length + s_offsetArr.Length + s_DataHead.Length);
 
             byte[] data_sver = new byte[] { 0X01, 0x00 };
-            // The variable name says offset, but this is the little-endian length of the inner
-            // block; 10 data bytes give an inner block of 1+2+2+1+2+10 = 18 bytes.
-            byte[] offsetArrData = GetLength(s_dataArr.Length);
-            byte[] data_dataArr = new byte[data_sver.Length + offsetArrData.Length + s_dataArr.Length];
+            // The little-endian length of the inner block; 10 data bytes give an inner block of
+            // 1+2+2+1+2+10 = 18 bytes.
+            byte[] lengthArrData = GetLength(s_dataArr.Length);
+            byte[] data_dataArr = new byte[data_sver.Length + lengthArrData.Length + s_dataArr.Length];
             data_sver.CopyTo(data_dataArr, 0);
-            offsetArrData.CopyTo(data_dataArr, data_sver.Length);
-            s_dataArr.CopyTo(data_dataArr, data_sver.Length + offsetArrData.Length);
+            lengthArrData.CopyTo(data_dataArr, data_sver.Length);
+            s_dataArr.CopyTo(data_dataArr, data_sver.Length + lengthArrData.Length);
 
             byte[] UCommand = new byte[] { 0x05, 0x1B, 0x01 };
             byte[] UCommandLength = GetLength(data_dataArr.Length);

@@ -20,8 +20,8 @@ namespace Tool
                 string buffer = "";
                 try
                 {
-                    System.Text.Encoding utf8 = EncodingType.GetType(filePath);
-                    using (System.IO.StreamReader sr = new System.IO.StreamReader(filePath, utf8))
+                    System.Text.Encoding encoding = EncodingType.GetType(filePath);
+                    using (System.IO.StreamReader sr = new System.IO.StreamReader(filePath, encoding))
                     {
                         string line;
                         while ((line = sr.ReadLine()) != null)
@@ -70,7 +70,7 @@ namespace Tool
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine("文件流读取异常：" + e.Message.ToString());
+                    Console.WriteLine("文件流读取异常：" + e.Message);
                 }
             }
 

@@ -251,9 +251,9 @@ namespace Tool
             {
                 // Two digits per byte: '\n' becomes "0A"; a non-ASCII char gives the bytes of the
                 // system code page, as the other helpers here encode it.
-                int tem = Convert.ToInt32(c);
-                string tem1 = tem < 0x80 ? string.Format("{0:X2}", tem) : byteToHexStr(Encoding.Default.GetBytes(c.ToString()));
-                strAtCommand += tem1;
+                int code = Convert.ToInt32(c);
+                string hex = code < 0x80 ? string.Format("{0:X2}", code) : byteToHexStr(Encoding.Default.GetBytes(c.ToString()));
+                strAtCommand += hex;
             }
             return strAtCommand;
         }
