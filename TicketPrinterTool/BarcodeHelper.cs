@@ -17,14 +17,14 @@ namespace TicketPrinterTool
             // not carry into the sample.
             byte[] ESC = new byte[] { 0x1b, 0x40 };
             byte[] Center_align = new byte[] { 0x1b, 0x61, 0x01 };
-            // Despite its name this sets the HRI text position; 0x00 turns the printer's own text
-            // under the bar off, since barText prints a caption line instead.
-            byte[] left_align = new byte[] { 0x1d, 0x48, 0x00 };/* 设置下方HRI字符打印位置*/
+            // 0x00 turns the printer's own text under the bar off, since barText prints a caption
+            // line instead.
+            byte[] hri_position = new byte[] { 0x1d, 0x48, 0x00 };/* 设置下方HRI字符打印位置*/
             //0x1d, 0x48, 0x00 //设置下方HRI字符打印位置， 0：不打印，1：上方，2：下方，3：上下方都打印
             byte[] bar_width = new byte[] { 0x1d, 0x77, 0x03 };
             // lineHeight is cast to a byte, so only 0 to 255 is meaningful; larger values wrap,
             // for example 300 becomes 44.
-            byte[] z = new byte[] { 0x1d, 0x68, (byte)lineHeight };
+            byte[] bar_height = new byte[] { 0x1d, 0x68, (byte)lineHeight };
             byte[] barcode = null, barText = null; //条码, 条码文字
 
 
@@ -109,7 +109,7 @@ namespace TicketPrinterTool
             byte[] LineFeed = new byte[] { 0x0D, 0x0A, 0x0D, 0x0A, 0x0D, 0x0A, 0x0D, 0x0A, 0x0D, 0x0A, 0x0D, 0x0A };
 
             //流合并
-            byte[] outData = ESC.Concat(Center_align).Concat(left_align).Concat(bar_width).Concat(z)
+            byte[] outData = ESC.Concat(Center_align).Concat(hri_position).Concat(bar_width).Concat(bar_height)
                              .Concat(barcode).Concat(barText).Concat(LineFeed).ToArray();
             // Order matters: reset, alignment, HRI, width and height must all precede the barcode
             // bytes, because the printer applies them to the next barcode it prints. Any type code

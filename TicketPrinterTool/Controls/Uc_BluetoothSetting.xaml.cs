@@ -96,28 +96,28 @@ namespace TicketPrinterTool.Controls
                     }
                 }
                 if (str.Contains("\r\n")) { str = str.Replace("\r\n", ""); }
-                byte[] datas = String2HexHelper.StrToHexByte(str);
-                byte[] data8 = null;
+                byte[] nameBytes = String2HexHelper.StrToHexByte(str);
+                byte[] sentBytes = null;
                 // The printer takes at most 30 name bytes. A name of 16 Chinese characters is 32
                 // bytes, so only the first 30 are sent; a two-byte character cut at byte 30 (an odd
                 // count of bytes from 0x80 up) is left out whole.
-                if (datas.Length > 30)//总共支持30个字节
+                if (nameBytes.Length > 30)//总共支持30个字节
                 {
-                    int count = datas.Take(30).Count(b => b >= 0x80) % 2 == 0 ? 30 : 29;
-                    data8 = datas.Skip(0).Take(count).ToArray();
+                    int count = nameBytes.Take(30).Count(b => b >= 0x80) % 2 == 0 ? 30 : 29;
+                    sentBytes = nameBytes.Take(count).ToArray();
                 }
                 else
                 {
-                    data8 = datas;
+                    sentBytes = nameBytes;
                 }
                 // The last header byte is the payload length, at most 30, so it always fits in one
                 // byte.
-                byte[] data2 = new byte[]
+                byte[] header = new byte[]
                 {
-                    0x1F,0x1B,0x1F,0x1C,(byte)data8.Length
+                    0x1F,0x1B,0x1F,0x1C,(byte)sentBytes.Length
                 };
-                byte[] data3 = data2.Concat(data8).ToArray();
-                TransfEventBluetoothSetting(data3, FuncEnum.Default);
+                byte[] command = header.Concat(sentBytes).ToArray();
+                TransfEventBluetoothSetting(command, FuncEnum.Default);
             }
         }
         /// <summary>

@@ -272,13 +272,13 @@ namespace TicketPrinterTool.Controls
                 await Task.Run(() => {
 
                     Console.WriteLine("开始：" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss:fff"));
-                    int vid = 1;
-                    usbHelper.InitUSB(vid, UsbInitCallback, null);
+                    int type = 1;
+                    usbHelper.InitUSB(type, UsbInitCallback, null);
                 });
             }
             catch (Exception EXP)
             {
-                LogManager.WriteException_log("【程序异常】", EXP.Message.ToString());
+                LogManager.WriteException_log("【程序异常】", EXP.Message);
             }
         }
         /// <summary>
@@ -312,21 +312,21 @@ namespace TicketPrinterTool.Controls
                         // The 10-byte marker is skipped, so the text starts right after it. For
                         // example, with the marker at index 4 in a 30-byte reply, bytes 14 to 29
                         // (16 bytes) are kept.
-                        var shuzu = data.Skip(index + 10).Take(data.Length - (index + 10)).ToArray();
-                        var haihouyigeshuzu = new byte[] { 13, 10 };
+                        var report = data.Skip(index + 10).Take(data.Length - (index + 10)).ToArray();
+                        var lineEnd = new byte[] { 13, 10 };
                      
                         // The text ends at the first CR LF after the marker. An index of 0 means
                         // the text is empty, so nothing is reported.
-                        if (Tool.BytesContainHelper.IsContains(shuzu, haihouyigeshuzu,out index))
+                        if (Tool.BytesContainHelper.IsContains(report, lineEnd,out index))
                         {
                             if (index > 0)
                             {
                                 // Encoding.Default is the system ANSI code page, so the text is
                                 // decoded with the local machine's setting.
-                                string shujuzu = System.Text.Encoding.Default.GetString(shuzu.Take(index).Skip(0).ToArray());
+                                string reportText = System.Text.Encoding.Default.GetString(report.Take(index).ToArray());
                                 if(uc_MoreSetting!=null)
                                 {
-                                    uc_MoreSetting.CommandReceivers(shujuzu, _funEnum);
+                                    uc_MoreSetting.CommandReceivers(reportText, _funEnum);
                                 }
                             }
                         }

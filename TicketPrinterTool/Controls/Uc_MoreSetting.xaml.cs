@@ -145,32 +145,32 @@ namespace TicketPrinterTool.Controls
 
         private void SetBarcodeType()
         {
-            Dictionary<int, string> Dart = new Dictionary<int, string>();
+            Dictionary<int, string> dic = new Dictionary<int, string>();
 
-            Dart.Add(65, "UPC_A");
-            Dart.Add(66, "UPC_E");
-            Dart.Add(67, "EAN(JAN)13");
-            Dart.Add(68, "EAN(JAN)8");
-            Dart.Add(69, "CODE39");
-            Dart.Add(70, "ITF");
-            Dart.Add(71, "CODABAR");
-            Dart.Add(72, "CODE93");
-            Dart.Add(73, "CODE128");
+            dic.Add(65, "UPC_A");
+            dic.Add(66, "UPC_E");
+            dic.Add(67, "EAN(JAN)13");
+            dic.Add(68, "EAN(JAN)8");
+            dic.Add(69, "CODE39");
+            dic.Add(70, "ITF");
+            dic.Add(71, "CODABAR");
+            dic.Add(72, "CODE93");
+            dic.Add(73, "CODE128");
 
-            this.cb_BarcodeType.ItemsSource = Dart;
+            this.cb_BarcodeType.ItemsSource = dic;
             this.cb_BarcodeType.DisplayMemberPath = "Value";
             this.cb_BarcodeType.SelectedValuePath = "Key";
             this.cb_BarcodeType.SelectedIndex = 0;
         }
         private void SetBarcodeLineHeight()
         {
-            Dictionary<int, string> Dart = new Dictionary<int, string>();
+            Dictionary<int, string> dic = new Dictionary<int, string>();
             for (int i = 1; i < 256; i++)
             {
-                Dart.Add(i, i.ToString());
+                dic.Add(i, i.ToString());
             }
 
-            this.cb_BarcodeLineHeight.ItemsSource = Dart;
+            this.cb_BarcodeLineHeight.ItemsSource = dic;
             this.cb_BarcodeLineHeight.DisplayMemberPath = "Value";
             this.cb_BarcodeLineHeight.SelectedValuePath = "Key";
             // Keys start at 1, so index 129 selects height 130.
@@ -178,15 +178,15 @@ namespace TicketPrinterTool.Controls
         }
         private void SetBaudRate()
         {
-            Dictionary<int, string> Dart = new Dictionary<int, string>();
+            Dictionary<int, string> dic = new Dictionary<int, string>();
 
-            Dart.Add(0, "9600");
-            Dart.Add(1, "19200");
-            Dart.Add(2, "38400");
-            Dart.Add(3, "57600");
-            Dart.Add(4, "115200");
+            dic.Add(0, "9600");
+            dic.Add(1, "19200");
+            dic.Add(2, "38400");
+            dic.Add(3, "57600");
+            dic.Add(4, "115200");
 
-            this.cb_BaudRate.ItemsSource = Dart;
+            this.cb_BaudRate.ItemsSource = dic;
             this.cb_BaudRate.DisplayMemberPath = "Value";
             this.cb_BaudRate.SelectedValuePath = "Key";
             // Index 4 selects "115200", and key 4 is the byte sent as n.
@@ -194,15 +194,15 @@ namespace TicketPrinterTool.Controls
         }
         private void SetDefaultDensity()
         {
-            Dictionary<int, string> Dart = new Dictionary<int, string>();
+            Dictionary<int, string> dic = new Dictionary<int, string>();
 
             for (int i = 1; i < 9; i++)
             {
-                Dart.Add(i, i.ToString());
+                dic.Add(i, i.ToString());
             }
 
 
-            this.cb_DefaultDensitySettings.ItemsSource = Dart;
+            this.cb_DefaultDensitySettings.ItemsSource = dic;
             this.cb_DefaultDensitySettings.DisplayMemberPath = "Value";
             this.cb_DefaultDensitySettings.SelectedValuePath = "Key";
             // Index 7 selects density 8, the last of keys 1 to 8.
@@ -210,19 +210,19 @@ namespace TicketPrinterTool.Controls
         }
         private void SetPrintWidth()
         {
-            Dictionary<int, string> Dart = new Dictionary<int, string>();
+            Dictionary<int, string> dic = new Dictionary<int, string>();
 
-            Dart.Add(3, "48mm");
-            Dart.Add(4, "52mm");
-            Dart.Add(5, "56mm");
-            Dart.Add(6, "64mm");
-            Dart.Add(7, "68mm");
-            Dart.Add(0, "72mm");
-            Dart.Add(1, "76mm");
-            Dart.Add(2, "80mm");
+            dic.Add(3, "48mm");
+            dic.Add(4, "52mm");
+            dic.Add(5, "56mm");
+            dic.Add(6, "64mm");
+            dic.Add(7, "68mm");
+            dic.Add(0, "72mm");
+            dic.Add(1, "76mm");
+            dic.Add(2, "80mm");
 
 
-            this.cb_PrintWidthSettings.ItemsSource = Dart;
+            this.cb_PrintWidthSettings.ItemsSource = dic;
             this.cb_PrintWidthSettings.DisplayMemberPath = "Value";
             this.cb_PrintWidthSettings.SelectedValuePath = "Key";
             // Index 5 is the sixth entry added, "72mm", whose key 0 is the value sent. Keys are
@@ -231,13 +231,13 @@ namespace TicketPrinterTool.Controls
         }
         private void SetCloseCuttingPaper()
         {
-            Dictionary<int, string> Dart = new Dictionary<int, string>();
+            Dictionary<int, string> dic = new Dictionary<int, string>();
 
-            Dart.Add(0, "合盖不切纸");
-            Dart.Add(1, "合盖切纸不走纸");
-            Dart.Add(2, "合盖切纸并走纸");
+            dic.Add(0, "合盖不切纸");
+            dic.Add(1, "合盖切纸不走纸");
+            dic.Add(2, "合盖切纸并走纸");
 
-            this.cb_CloseCuttingPaperSetting.ItemsSource = Dart;
+            this.cb_CloseCuttingPaperSetting.ItemsSource = dic;
             this.cb_CloseCuttingPaperSetting.DisplayMemberPath = "Value";
             this.cb_CloseCuttingPaperSetting.SelectedValuePath = "Key";
             this.cb_CloseCuttingPaperSetting.SelectedIndex = 0;
@@ -252,12 +252,12 @@ namespace TicketPrinterTool.Controls
         }
         private void SetUSBSettings()
         {
-            Dictionary<int, string> Dart = new Dictionary<int, string>();
+            Dictionary<int, string> dic = new Dictionary<int, string>();
 
-            Dart.Add(1, "固定USB");
-            Dart.Add(0, "随机USB");
+            dic.Add(1, "固定USB");
+            dic.Add(0, "随机USB");
 
-            this.cb_USBSettings.ItemsSource = Dart;
+            this.cb_USBSettings.ItemsSource = dic;
             this.cb_USBSettings.DisplayMemberPath = "Value";
             this.cb_USBSettings.SelectedValuePath = "Key";
             // Index 0 is the first entry added, "固定USB", with key 1.
@@ -265,37 +265,37 @@ namespace TicketPrinterTool.Controls
         }
         private void SetUSBModeSettings()
         {
-            Dictionary<int, string> Dart = new Dictionary<int, string>();
+            Dictionary<int, string> dic = new Dictionary<int, string>();
 
-            Dart.Add(0, "USB Printing");
-            Dart.Add(1, "Virtual COM");
+            dic.Add(0, "USB Printing");
+            dic.Add(1, "Virtual COM");
 
-            this.cb_USBModeSettings.ItemsSource = Dart;
+            this.cb_USBModeSettings.ItemsSource = dic;
             this.cb_USBModeSettings.DisplayMemberPath = "Value";
             this.cb_USBModeSettings.SelectedValuePath = "Key";
             this.cb_USBModeSettings.SelectedIndex = 0;
         }
         private void SetLanguageSetting()
         {
-            Dictionary<int, string> Dart = new Dictionary<int, string>();
+            Dictionary<int, string> dic = new Dictionary<int, string>();
 
-            Dart.Add(0, "中文简体");
-            Dart.Add(1, "中文繁体");
-            Dart.Add(2, "英文");
+            dic.Add(0, "中文简体");
+            dic.Add(1, "中文繁体");
+            dic.Add(2, "英文");
 
-            this.cb_LanguageSetting.ItemsSource = Dart;
+            this.cb_LanguageSetting.ItemsSource = dic;
             this.cb_LanguageSetting.DisplayMemberPath = "Value";
             this.cb_LanguageSetting.SelectedValuePath = "Key";
             this.cb_LanguageSetting.SelectedIndex = 0;
         }
         private void SetCommandTypeSetting()
         {
-            Dictionary<int, string> Dart = new Dictionary<int, string>();
+            Dictionary<int, string> dic = new Dictionary<int, string>();
 
-            Dart.Add(0, "标签模式");
-            Dart.Add(1, "票据模式");
+            dic.Add(0, "标签模式");
+            dic.Add(1, "票据模式");
 
-            this.cb_CommandType.ItemsSource = Dart;
+            this.cb_CommandType.ItemsSource = dic;
             this.cb_CommandType.DisplayMemberPath = "Value";
             this.cb_CommandType.SelectedValuePath = "Key";
         }
@@ -320,22 +320,22 @@ namespace TicketPrinterTool.Controls
                 {
                     // The barcode command carries both type and height, so a change to either
                     // combo re-sends both, reading the other value from its sibling combo.
-                    int test_number = Convert.ToInt32(this.cb_BarcodeLineHeight.SelectedValue);
-                    int test_ncode = (int)sendObj.SelectedValue;
+                    int lineHeight = Convert.ToInt32(this.cb_BarcodeLineHeight.SelectedValue);
+                    int barcodeType = (int)sendObj.SelectedValue;
 
                     BarcodeHelper barcodeHelper = new BarcodeHelper();
                     //条码类型
-                    data = barcodeHelper.GetBarcodeData(test_ncode, test_number);
+                    data = barcodeHelper.GetBarcodeData(barcodeType, lineHeight);
                 }
                 else if (sendObj.Name.Equals("cb_BarcodeLineHeight"))
                 {
                     //条码高度
-                    int test_number = Convert.ToInt32(sendObj.SelectedValue);
+                    int lineHeight = Convert.ToInt32(sendObj.SelectedValue);
                     // A direct cast works because SelectedValue is the boxed int key of the
                     // dictionary entry.
-                    int test_ncode = (int)this.cb_BarcodeType.SelectedValue;
+                    int barcodeType = (int)this.cb_BarcodeType.SelectedValue;
                     BarcodeHelper barcodeHelper = new BarcodeHelper();
-                    data = barcodeHelper.GetBarcodeData(test_ncode, test_number);
+                    data = barcodeHelper.GetBarcodeData(barcodeType, lineHeight);
                 }
                 else if (sendObj.Name.Equals("cb_BaudRate"))
                 {
