@@ -103,8 +103,7 @@ namespace TicketPrinterTool
             if (printerDeviceInfo != null)
             {
                 this.USBDeviceID = printerDeviceInfo.USBDeviceID;
-                // The extra semicolon is an empty statement and does nothing.
-                this.VID = printerDeviceInfo.VID; ;
+                this.VID = printerDeviceInfo.VID;
                 this.PID = printerDeviceInfo.PID;
                 this.UsbPort = printerDeviceInfo.UsbPort;
                 this.DriverName = printerDeviceInfo.DriverName;
@@ -124,7 +123,7 @@ namespace TicketPrinterTool
                         // USB\VID_1234&PID_5678\01 becomes \\?\USB#VID_1234&PID_5678#01 with the
                         // interface GUID appended. If both sources are blank, usbPath stays null.
                         string path = printerDeviceInfo.USBDeviceID.Replace("\\", "#");
-                        this.usbPath = @"\\?\" + path + "#{28d78fad-5a12-11d1-ae5b-0000f803a8c2}";
+                        this.usbPath = @"\\?\" + path + "#{" + Win32API.GUID_DEVINTERFACE_USBPRINT + "}";
                     }
                 }
             }

@@ -292,7 +292,7 @@ namespace TicketPrinterTool
                         {
                             // The byte after the 4-byte marker holds the command type, stored as
                             // decimal text, e.g. 0x04 gives "4".
-                            _printerTestResultModel.commandType = Convert.ToInt32(data.Skip(iLocation + 4).Take(1).ToArray()[0]).ToString();
+                            _printerTestResultModel.commandType = data[iLocation + 4].ToString();
                             bRead = true;
                         }
                     }
@@ -312,9 +312,8 @@ namespace TicketPrinterTool
                         {
                             // One length byte, then that many name bytes; Take stops at the end of
                             // the data if the reply is shorter than the length byte says.
-                            byte length = data.Skip(iLocation + 4).Take(1).ToArray()[0];
-                            int len = (int)length;
-                            _printerTestResultModel.BluetoothName = System.Text.Encoding.Default.GetString(data.Skip(iLocation + 5).Take(len).ToArray());
+                            byte length = data[iLocation + 4];
+                            _printerTestResultModel.BluetoothName = System.Text.Encoding.Default.GetString(data.Skip(iLocation + 5).Take(length).ToArray());
                             bRead = true;
                         }
                     }
@@ -322,7 +321,7 @@ namespace TicketPrinterTool
                     {
                         if (iLocation >= 0 && data.Length >= iLocation + 5)
                         {
-                            byte inch = data.Skip(iLocation + 4).Take(1).ToArray()[0];
+                            byte inch = data[iLocation + 4];
                             // 0x01 means 300 dpi; any other value is taken as 203.
                             _printerTestResultModel.dpi = inch == 0x01 ? 300 : 203;
                             bRead = true;

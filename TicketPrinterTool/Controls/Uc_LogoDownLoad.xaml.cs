@@ -139,11 +139,11 @@ namespace TicketPrinterTool.Controls
         byte[] NVlogoTransf(string filePath, double dpi = 203)
         {
             Bitmap oldBitmap = new Bitmap(filePath);
-            int oldWidth = Convert.ToInt32(Math.Ceiling((double)oldBitmap.Width / dpi * 25.4)); // mm
-            int oldHeight = Convert.ToInt32(Math.Ceiling((double)oldBitmap.Height / dpi * 25.4));// mm
+            int oldWidth = Convert.ToInt32(Math.Ceiling(oldBitmap.Width / dpi * 25.4)); // mm
+            int oldHeight = Convert.ToInt32(Math.Ceiling(oldBitmap.Height / dpi * 25.4));// mm
 
-            int newWidth = Convert.ToInt32(Math.Ceiling((double)oldWidth / 25.4 * dpi));
-            int newHeight = Convert.ToInt32(Math.Ceiling((double)oldHeight / 25.4 * dpi));
+            int newWidth = Convert.ToInt32(Math.Ceiling(oldWidth / 25.4 * dpi));
+            int newHeight = Convert.ToInt32(Math.Ceiling(oldHeight / 25.4 * dpi));
 
             Bitmap newBitmap = new Bitmap(newWidth, newHeight);
 

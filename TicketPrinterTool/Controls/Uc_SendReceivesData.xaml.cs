@@ -112,7 +112,7 @@ namespace TicketPrinterTool.Controls
                 if (textBox != null)
                 {
                     string hexStr = "";
-                    string str = textBox.Text.ToString();
+                    string str = textBox.Text;
                     // Hex mode sends the box text with line breaks removed. Spaces are left for
                     // strToToHexByte to deal with.
                     if (rb_sendHex.IsChecked.Value)
@@ -412,9 +412,9 @@ namespace TicketPrinterTool.Controls
             for (int i = 0; i < userRecordsList.Count; i++)
             {
                 var xmlNode = XmlWriterHelper.CreateElement("Records", userRecordsList[i]);
-                XmlWriterHelper.AppendAttributeToElement((System.Xml.XmlElement)xmlNode, "Name", i.ToString());
-                XmlWriterHelper.AppendAttributeToElement((System.Xml.XmlElement)xmlNode, "Type", sendType);
-                XmlWriterHelper.AppendChild(xmlRoot, (XmlNode)xmlNode);
+                XmlWriterHelper.AppendAttributeToElement(xmlNode, "Name", i.ToString());
+                XmlWriterHelper.AppendAttributeToElement(xmlNode, "Type", sendType);
+                XmlWriterHelper.AppendChild(xmlRoot, xmlNode);
             }
 
             XmlWriterHelper.CreateXmlDeclaration("1.0", "UTF-8", null);
