@@ -509,7 +509,7 @@ namespace TicketPrinterTool
         /// </summary>
         private void UsbDataReceivedWait(int IntervalTime = 2000)
         {
-            StarWaitTimer(IntervalTime);//等待接收消息
+            StartWaitTimer(IntervalTime);//等待接收消息
             while (!bRead && !bWait)
             {
                 System.Threading.Thread.Sleep(10);
@@ -538,7 +538,7 @@ namespace TicketPrinterTool
         /// 启动等
         /// </summary>
         /// <param name="IntervalTime"></param>
-        private void StarWaitTimer(int IntervalTime = 2000)
+        private void StartWaitTimer(int IntervalTime = 2000)
         {
             // bWait must be cleared before the timer starts, otherwise a flag left by an earlier
             // timeout would end the wait at once.

@@ -35,8 +35,8 @@ namespace TicketPrinterTool.Controls
             // thread.
             Task task = new Task(() =>
             {
-                byte[] reset = new byte[] { 0x1F, 0x1B, 0x1F, 0x1D };
-                TransfEventBluetoothSetting(reset, funcEnum);
+                byte[] command = new byte[] { 0x1F, 0x1B, 0x1F, 0x1D };
+                TransfEventBluetoothSetting(command, funcEnum);
             });
             task.Start();
         }

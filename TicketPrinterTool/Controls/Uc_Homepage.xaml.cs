@@ -59,7 +59,7 @@ namespace TicketPrinterTool.Controls
 
         }
 
-        private void Uc_CommandButton_TransfEventCommandButton(byte[] command, bool isRetrunValue)
+        private void Uc_CommandButton_TransfEventCommandButton(byte[] command, bool isReturnValue)
         {
             // connectType is only set in ComboBox_SelectionChanged, and "0" is the USB index.
             // Other connection types take no action here.
@@ -69,7 +69,7 @@ namespace TicketPrinterTool.Controls
                 {
                     // When a return value is wanted, a connection test runs instead and the
                     // command bytes are not sent.
-                    if (isRetrunValue)
+                    if (isReturnValue)
                     {
                         var model = usbHelper.TestConnect();
                         if (model != null && model.isConnect)
